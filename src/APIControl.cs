@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Threading.Tasks;
+
+
+namespace APITester
+{
+    public class APIControl
+    {
+        public APIControl()
+        {
+
+        }
+
+        /// <summary>
+        /// Lists a fixed host and ignores the result; always returns true.
+        /// </summary>
+        public bool FtpList()
+        {
+            FtpClient ftpClient = new FtpClient();
+            ftpClient.FtpListDir("ftp://ftp.example", "ftpuser", "<password>");
+            return true;
+        }
+
+        /// <summary>
+        /// The client and base address built here are not passed to Upload, and the method always
+        /// returns false.
+        /// </summary>
+        public bool LoadFile()
+        {
+            Console.WriteLine("Console says 'In loadFile'");
+            bool result = false;
+            HttpClient client = new HttpClient();
+            Uri baseUri = new Uri("http://localhost/apitest/apitest/FileUpload");
+            client.BaseAddress = baseUri;
+            Upload();
+            return result;
+
+        }
+
+
+        /// <summary>
+        /// Posts each listed file as multipart form data and reports the server's reply; any
+        /// exception is only printed.
+        /// </summary>
+        public void Upload()
+        {
+            try
+            {
+                HttpClient client = new HttpClient();
+
+                string[] files = new string[] { "pdfxfertest.pdf" };
+                string apipath = "http://localhost/apitest/apitest/FileUpload";
+
+
+                foreach (string file in files)
+                {
+                    FileStream filestream = File.Open(file, FileMode.Open);
+                    FileInfo fileInfo = new FileInfo(file);
+
+                    FileUploadResult uploadResult = null;
+                    bool _fileUploaded = false;
+                    var content = new MultipartFormDataContent();
+                    // Quoted name and filename match the form-data header format the server side
+                    // parses.
+                    content.Add(new StreamContent(filestream), "\"file\"", string.Format("\"{0}\"", fileInfo.Name));
+                    // Wait blocks until the continuation runs, so the flags set inside are final
+                    // when read below.
+                    client.PostAsync(apipath, content).ContinueWith((task) =>
+                    {
+                        if (task.Status == TaskStatus.RanToCompletion)
+                        {
+                            var response = task.Result;
+                            if (response.IsSuccessStatusCode)
+                            {
+                                // Blocking on the result is acceptable here because this already
+                                // runs as a continuation.
+                                uploadResult = response.Content.ReadAsAsync<FileUploadResult>().Result;
+                                if (uploadResult != null)
+                                {
+                                    _fileUploaded = true;
+                                }
+                                foreach (KeyValuePair<string, IEnumerable<string>> header in response.Content.Headers)
+                                {
+                                    Console.WriteLine("{0}: {1}", header.Key, string.Join(",", header.Value));
+                                }
+                            }
+                        }
+                        // Disposed in the continuation so the stream stays open until the post has
+                        // finished.
+                        filestream.Dispose();
+                    }).Wait();
+
+                    if (_fileUploaded == true)
+                    {
+                        AddMessage(uploadResult._fileName + " with length " + uploadResult._fileLength.ToString() +
+                            " has been uploaded at " + uploadResult._localFilePath);
+                    }
+                    else
+                    {
+                        AddMessage("Upload Failed: " + _fileUploaded.ToString());
+                    }
+                }
+
+                client.Dispose();
+            }
+            catch (Exception e)
+            {
+                AddMessage(e.Message);
+            }
+            return;
+        }
+
+        protected void AddMessage(string s)
+        {
+            Console.WriteLine(s);
+        }
+    }
+}

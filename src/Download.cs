@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+using System.IO;
+using System.Net.Http.Headers;
+using System.Reflection;
+
+
+namespace APITester
+{
+    /// <summary>
+    /// Downloads a stored file from the service into a temp folder under the current directory.
+    /// </summary>
+    public class Download
+    {
+        private string _uri = "";
+        public Download(string uri)
+        {
+            _uri = uri;
+        }
+
+
+
+        /// <summary>
+        /// Returns the local path, or an empty string if the name would resolve outside the temp
+        /// folder.
+        /// </summary>
+        public string GetFile(string fileName)
+        {
+
+
+            HttpClient httpClient = new HttpClient() { BaseAddress = new Uri(_uri) };
+            MediaTypeWithQualityHeaderValue contentType =
+                new MediaTypeWithQualityHeaderValue("application/octet-stream");
+            httpClient.DefaultRequestHeaders.Accept.Add(contentType);
+
+            // A non-success status is not checked, so an error body would be saved as the file.
+            Task<Stream> result = httpClient.GetAsync("DMService/api/downloadfile?filename=" + fileName).Result.Content.ReadAsStreamAsync();
+            string name = "";
+
+            if (result.Status == TaskStatus.RanToCompletion)
+            {
+                Stream stream = result.Result;
+                var basePath = Assembly.GetExecutingAssembly().CodeBase;
+                var executePath = Directory.GetCurrentDirectory();
+                if(!Directory.Exists(executePath + "/temp"))
+                {
+                    Directory.CreateDirectory(executePath + "/temp");
+                }
+                
+                name = executePath + "/temp/" + fileName;
+
+                // Separators are trimmed so the prefix test below adds exactly one.
+                string tempDir = Path.GetFullPath(executePath + "/temp").TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                string fullName = Path.GetFullPath(name);
+                // Rejects names with ".." or rooted paths that escape temp; the trailing separator
+                // stops "temp2" matching "temp".
+                if (!fullName.StartsWith(tempDir + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                {
+                    Console.WriteLine("Invalid file name: " + fileName);
+                    return "";
+                }
+
+                FileStream file = new FileStream(name, FileMode.Create, FileAccess.Write);
+                stream.CopyTo(file);
+                file.Flush();
+                file.Close();
+            }
+
+            return name;
+        }
+
+
+    }
+}
