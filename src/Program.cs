@@ -244,9 +244,7 @@ namespace APITester
                         t.ProcessFile("OCRService/api/ProcessFile", "testfiles/200dpi/Application_S_Page_101.png", "Json");
                         tl.AddItem("SmallFile3-End", false);
                         // Send Async process for three files
-                        ProcessFile pf = new ProcessFile("http://ocr-server.example");
-                        // These submissions go to a fixed host rather than the server entered at
-                        // startup.
+                        ProcessFile pf = new ProcessFile("http://" + server);
                         String file1 = pf.ProcessFileAsync2("OCRService/api/ProcessFileAsync", "testfiles/200dpi/Application_S_Page_099.png", "json");
                         String file2 = pf.ProcessFileAsync2("OCRService/api/ProcessFileAsync", "testfiles/200dpi/Application_S_Page_100.png", "json");
                         String file3 = pf.ProcessFileAsync2("OCRService/api/ProcessFileAsync", "testfiles/200dpi/Application_S_Page_101.png", "json");
