@@ -16,18 +16,17 @@ namespace APITester
         }
 
         /// <summary>
-        /// Lists a fixed host and ignores the result; always returns true.
+        /// Lists a fixed host; returns whether a listing came back.
         /// </summary>
         public bool FtpList()
         {
             FtpClient ftpClient = new FtpClient();
-            ftpClient.FtpListDir("ftp://ftp.example", "ftpuser", "<password>");
-            return true;
+            return ftpClient.FtpListDir("ftp://ftp.example", "ftpuser", "<password>").Count > 0;
         }
 
         /// <summary>
-        /// The client and base address built here are not passed to Upload, and the method always
-        /// returns false.
+        /// The client and base address built here are not passed to Upload; returns whether the
+        /// upload succeeded.
         /// </summary>
         public bool LoadFile()
         {
@@ -36,7 +35,7 @@ namespace APITester
             HttpClient client = new HttpClient();
             Uri baseUri = new Uri("http://localhost/apitest/apitest/FileUpload");
             client.BaseAddress = baseUri;
-            Upload();
+            result = Upload();
             return result;
 
         }
@@ -44,10 +43,11 @@ namespace APITester
 
         /// <summary>
         /// Posts each listed file as multipart form data and reports the server's reply; any
-        /// exception is only printed.
+        /// exception is only printed. Returns whether the last upload succeeded.
         /// </summary>
-        public void Upload()
+        public bool Upload()
         {
+            bool _fileUploaded = false;
             try
             {
                 HttpClient client = new HttpClient();
@@ -62,7 +62,7 @@ namespace APITester
                     FileInfo fileInfo = new FileInfo(file);
 
                     FileUploadResult uploadResult = null;
-                    bool _fileUploaded = false;
+                    _fileUploaded = false;
                     var content = new MultipartFormDataContent();
                     // Quoted name and filename match the form-data header format the server side
                     // parses.
@@ -110,8 +110,9 @@ namespace APITester
             catch (Exception e)
             {
                 AddMessage(e.Message);
+                _fileUploaded = false;
             }
-            return;
+            return _fileUploaded;
         }
 
         protected void AddMessage(string s)
