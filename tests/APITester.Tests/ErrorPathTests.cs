@@ -1,0 +1,21 @@
+using System.IO;
+using Xunit;
+
+namespace APITester.Tests
+{
+    public class ErrorPathTests
+    {
+        [Fact]
+        public void GetFileRefusesANameThatLeadsOutOfTemp()
+        {
+            Assert.Equal("", new Download("http://localhost").GetFile("../test_application.png"));
+            Assert.False(File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "test_application.png")));
+        }
+
+        [Fact]
+        public void FtpListDirIsEmptyForARefusedLogin()
+        {
+            Assert.Empty(new FtpClient().FtpListDir("ftp://localhost", "ftp_dm", "wrong_password"));
+        }
+    }
+}
