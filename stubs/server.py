@@ -52,10 +52,12 @@ def submit(path):
 
 def to_xml(root, value):
     if isinstance(value, list):  # ArrayOfX holds X elements
-        return "<%s>%s</%s>" % (root, "".join(to_xml(root[len("ArrayOf"):], v) for v in value), root)
-    if isinstance(value, dict):
-        return "<%s>%s</%s>" % (root, "".join(to_xml(k, v) for k, v in value.items()), root)
-    return "<%s>%s</%s>" % (root, escape(str(value)), root)
+        inner = "".join(to_xml(root[len("ArrayOf"):], v) for v in value)
+    elif isinstance(value, dict):
+        inner = "".join(to_xml(k, v) for k, v in value.items())
+    else:
+        inner = escape(str(value))
+    return "<%s>%s</%s>" % (root, inner, root)
 
 
 class Handler(BaseHTTPRequestHandler):
