@@ -159,12 +159,11 @@ namespace APITester
                         // At most 3 files are taken, and fewer if the listing is shorter; for
                         // example, a listing of 2 gives a max of 2.
                         int max = files.Count > 3 ? 3 : files.Count;
-                        // This line replaces the computed value, so only files[0] is fetched. If
-                        // the listing is empty, files[0] throws.
-                        max = 1;  // can easily change to allow other numbers, like "3";
+                        // This line caps the computed value, so only files[0] is fetched, and none
+                        // if the listing is empty.
+                        max = Math.Min(max, 1);  // can easily change to allow other numbers, like "3";
                         // The put and poll loops run num times over sent. A blank name is never
-                        // added to sent, so sent can hold fewer than num entries, and sent[n] then
-                        // throws.
+                        // added to sent, so num is set to the names actually fetched.
                         int num = max;
                         List<String> sent = new List<String>();
 
@@ -184,6 +183,7 @@ namespace APITester
                             }
                         }
                         tl.AddItem("FtpGetEnd", false);
+                        num = sent.Count;
                         for (int n = 0; n < num; n++)
                         {
                             // The result is expected under completed/ with the image's base name

@@ -13,6 +13,14 @@ namespace APITester.Tests
         }
 
         [Fact]
+        public void Option7GoesBackToTheMenuWhenTheFtpServerDoesNotAnswer()
+        {
+            string output = Tester.RunOn("localhost:1", "7", "ftp_w001", "ftp_w001_password");
+            Assert.Contains("Ftp found 0 files", output);
+            Assert.Contains("Elapsed Time:", output);
+        }
+
+        [Fact]
         public void FtpListDirIsEmptyForARefusedLogin()
         {
             Assert.Empty(new FtpClient().FtpListDir("ftp://localhost", "ftp_dm", "wrong_password"));

@@ -23,7 +23,12 @@ namespace APITester.Tests
         /// <summary>
         /// Answers the server prompt with localhost, types each line, then q; returns what it printed.
         /// </summary>
-        public static string Run(params string[] lines)
+        public static string Run(params string[] lines) => RunOn("localhost", lines);
+
+        /// <summary>
+        /// The same, answering the server prompt with server.
+        /// </summary>
+        public static string RunOn(string server, params string[] lines)
         {
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "APITester.dll"))
             {
@@ -32,7 +37,7 @@ namespace APITester.Tests
                 RedirectStandardOutput = true,
             };
             using Process process = Process.Start(start);
-            process.StandardInput.Write("localhost\n" + string.Join("\n", lines) + "\nq\n");
+            process.StandardInput.Write(server + "\n" + string.Join("\n", lines) + "\nq\n");
             process.StandardInput.Close();
             Task<string> output = process.StandardOutput.ReadToEndAsync();
             bool quit = process.WaitForExit(60000);
