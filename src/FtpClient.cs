@@ -174,8 +174,8 @@ namespace APITester
             }
             catch (WebException e)
             {
-                // e.Response is null when no FTP reply was received, such as a connection failure.
-                responseText = ((FtpWebResponse)e.Response).StatusDescription;
+                // e.Response can be null when no FTP reply was received; the result is null then.
+                responseText = ((FtpWebResponse)e.Response)?.StatusDescription;
             }
             return responseText;
         }
