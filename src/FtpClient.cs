@@ -123,6 +123,7 @@ namespace APITester
                         Console.WriteLine("FTP Server error: Detailed message below. \r\n" +
                         "                                    Make sure you provided the correct FTP credentials");
                         Console.WriteLine("\n" + e.Message);
+                        success = false;
                     }
                 }
             }
@@ -131,7 +132,11 @@ namespace APITester
                 Console.WriteLine("Server error: Detailed message below." +
                 " Make sure you provided the correct FTP credentials");
                 Console.WriteLine("\n" + ef.Message);
+                success = false;
             }
+            // A failed request has no final reply to read, and asking for it throws again.
+            if (!success)
+                return success;
 
             // The server's final reply is only available after the request stream is closed by the
             // using block.

@@ -25,5 +25,12 @@ namespace APITester.Tests
         {
             Assert.Empty(new FtpClient().FtpListDir("ftp://localhost", "ftp_dm", "wrong_password"));
         }
+
+        [Fact]
+        public void FtpPutFailsForARefusedLogin()
+        {
+            string image = Path.Combine(Tester.Src, "TestProcessing.png");
+            Assert.False(new FtpClient().FtpPut("ftp://localhost/TestProcessing.png", "ftp_w001", "wrong_password", image));
+        }
     }
 }
