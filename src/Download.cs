@@ -23,8 +23,8 @@ namespace APITester
 
 
         /// <summary>
-        /// Returns the local path, or an empty string if the name would resolve outside the temp
-        /// folder.
+        /// Returns the local path, or an empty string if the download fails or the name would
+        /// resolve outside the temp folder.
         /// </summary>
         public string GetFile(string fileName)
         {
@@ -35,8 +35,14 @@ namespace APITester
                 new MediaTypeWithQualityHeaderValue("application/octet-stream");
             httpClient.DefaultRequestHeaders.Accept.Add(contentType);
 
-            // A non-success status is not checked, so an error body would be saved as the file.
-            Task<Stream> result = httpClient.GetAsync("DMService/api/downloadfile?filename=" + fileName).Result.Content.ReadAsStreamAsync();
+            // An error status, such as not found, saves nothing.
+            HttpResponseMessage response = httpClient.GetAsync("DMService/api/downloadfile?filename=" + fileName).Result;
+            if (!response.IsSuccessStatusCode)
+            {
+                Console.WriteLine("Download failed: " + fileName + " (" + response.StatusCode + ")");
+                return "";
+            }
+            Task<Stream> result = response.Content.ReadAsStreamAsync();
             string name = "";
 
             if (result.Status == TaskStatus.RanToCompletion)

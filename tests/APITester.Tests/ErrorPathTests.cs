@@ -13,6 +13,15 @@ namespace APITester.Tests
         }
 
         [Fact]
+        public void GetFileSavesNothingForAFileTheStoreDoesNotHold()
+        {
+            string saved = Path.Combine(Directory.GetCurrentDirectory(), "temp", "no_such_file.png");
+            File.Delete(saved);
+            Assert.Equal("", new Download("http://localhost").GetFile("no_such_file.png"));
+            Assert.False(File.Exists(saved));
+        }
+
+        [Fact]
         public void Option7GoesBackToTheMenuWhenTheFtpServerDoesNotAnswer()
         {
             string output = Tester.RunOn("localhost:1", "7", "ftp_w001", "ftp_w001_password");
