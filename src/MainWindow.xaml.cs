@@ -494,11 +494,10 @@ namespace APITester
                     break;
             }
 
-            // Any status other than 0 removes the row, including 3, even though CheckPoolAction
-            // keeps a status-3 action pending. Only the first row with a matching action number is
-            // removed. The break also ends the loop before the shifted collection is indexed
-            // again.
-            if (poolActionStatus.execution_status != 0)
+            // Statuses 0 and 3 keep the row pending, as in CheckPoolAction; any other removes it.
+            // Only the first row with a matching action number is removed. The break also ends the
+            // loop before the shifted collection is indexed again.
+            if (poolActionStatus.execution_status != 0 && poolActionStatus.execution_status != 3)
             {
                 //remove from wait list
                 for (int i = 0; i < pendingDataGrid.Items.Count; i++)
