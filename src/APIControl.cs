@@ -50,7 +50,7 @@ namespace APITester
             bool _fileUploaded = false;
             try
             {
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
 
                 string[] files = new string[] { "pdfxfertest.pdf" };
                 string apipath = "http://localhost/apitest/apitest/FileUpload";
@@ -58,7 +58,7 @@ namespace APITester
 
                 foreach (string file in files)
                 {
-                    FileStream filestream = File.Open(file, FileMode.Open);
+                    using FileStream filestream = File.Open(file, FileMode.Open);
                     FileInfo fileInfo = new FileInfo(file);
 
                     FileUploadResult uploadResult = null;
@@ -89,6 +89,8 @@ namespace APITester
                                 }
                             }
                         }
+                        else if (task.IsFaulted)
+                            AddMessage(task.Exception.GetBaseException().Message);
                         // Disposed in the continuation so the stream stays open until the post has
                         // finished.
                         filestream.Dispose();

@@ -30,13 +30,13 @@ namespace APITester
         {
 
 
-            HttpClient httpClient = new HttpClient() { BaseAddress = new Uri(_uri) };
+            using HttpClient httpClient = new HttpClient() { BaseAddress = new Uri(_uri) };
             MediaTypeWithQualityHeaderValue contentType =
                 new MediaTypeWithQualityHeaderValue("application/octet-stream");
             httpClient.DefaultRequestHeaders.Accept.Add(contentType);
 
             // An error status, such as not found, saves nothing.
-            HttpResponseMessage response = httpClient.GetAsync("DMService/api/downloadfile?filename=" + fileName).Result;
+            using HttpResponseMessage response = httpClient.GetAsync("DMService/api/downloadfile?filename=" + fileName).Result;
             if (!response.IsSuccessStatusCode)
             {
                 Console.WriteLine("Download failed: " + fileName + " (" + response.StatusCode + ")");
@@ -47,7 +47,7 @@ namespace APITester
 
             if (result.Status == TaskStatus.RanToCompletion)
             {
-                Stream stream = result.Result;
+                using Stream stream = result.Result;
                 var basePath = Assembly.GetExecutingAssembly().CodeBase;
                 var executePath = Directory.GetCurrentDirectory();
                 if(!Directory.Exists(executePath + "/temp"))
@@ -68,7 +68,7 @@ namespace APITester
                     return "";
                 }
 
-                FileStream file = new FileStream(name, FileMode.Create, FileAccess.Write);
+                using FileStream file = new FileStream(name, FileMode.Create, FileAccess.Write);
                 stream.CopyTo(file);
                 file.Flush();
                 file.Close();

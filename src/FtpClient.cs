@@ -25,8 +25,8 @@ namespace APITester
                 FtpWebRequest ftpRequest = (FtpWebRequest)WebRequest.Create(uri);
                 ftpRequest.Method = WebRequestMethods.Ftp.ListDirectory;
                 ftpRequest.Credentials = new NetworkCredential(name, pwd);
-                FtpWebResponse data = (FtpWebResponse)ftpRequest.GetResponse();
-                StreamReader reader = new StreamReader(data.GetResponseStream());
+                using FtpWebResponse data = (FtpWebResponse)ftpRequest.GetResponse();
+                using StreamReader reader = new StreamReader(data.GetResponseStream());
 
                 string files = reader.ReadToEnd();
                 // Splitting on newline leaves a trailing empty entry when the listing ends with a
@@ -69,10 +69,10 @@ namespace APITester
             ftpRequest.Method = WebRequestMethods.Ftp.DownloadFile;
             ftpRequest.Credentials = new NetworkCredential(name, pwd);
 
-            Stream myStream = ((FtpWebResponse)ftpRequest.GetResponse()).GetResponseStream();
+            using Stream myStream = ((FtpWebResponse)ftpRequest.GetResponse()).GetResponseStream();
 
 
-            FileStream localStream = new FileStream(destPath, FileMode.Create);
+            using FileStream localStream = new FileStream(destPath, FileMode.Create);
             int bytesRead = 0;
             byte[] buffer = new byte[2048];
 
@@ -140,7 +140,7 @@ namespace APITester
 
             // The server's final reply is only available after the request stream is closed by the
             // using block.
-            FtpWebResponse ftpResponse = (FtpWebResponse)ftpRequest.GetResponse();
+            using FtpWebResponse ftpResponse = (FtpWebResponse)ftpRequest.GetResponse();
 
             //Access the status code from the server (optional)
             string responseText = new StreamReader(ftpResponse.GetResponseStream()).ReadToEnd();

@@ -23,13 +23,13 @@ namespace APITester
         public string ParseForm(string apiPath, string format, string filePath)
         {
             string result = "";
-            HttpClient client = new HttpClient() { BaseAddress = new Uri(_uri) };
+            using HttpClient client = new HttpClient() { BaseAddress = new Uri(_uri) };
             MediaTypeWithQualityHeaderValue contentType =
                 new MediaTypeWithQualityHeaderValue("application/" + format);
 
             client.DefaultRequestHeaders.Accept.Add(contentType);
 
-            FileStream filestream = File.Open(filePath, FileMode.Open);
+            using FileStream filestream = File.Open(filePath, FileMode.Open);
             FileInfo fileInfo = new FileInfo(filePath);
             var content = new MultipartFormDataContent();
             content.Add(new StreamContent(filestream), "\"file\"", string.Format("\"{0}\"", fileInfo.Name));

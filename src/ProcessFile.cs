@@ -22,13 +22,13 @@ namespace APITester
         {
             
             // The five-minute timeout allows for slow synchronous recognition of large files.
-            HttpClient client = new HttpClient() { Timeout = TimeSpan.FromMinutes(5), BaseAddress = new Uri(_host) };
+            using HttpClient client = new HttpClient() { Timeout = TimeSpan.FromMinutes(5), BaseAddress = new Uri(_host) };
             MediaTypeWithQualityHeaderValue contentType =
                 new MediaTypeWithQualityHeaderValue("application/" + format);
             
             client.DefaultRequestHeaders.Accept.Add(contentType);
 
-            FileStream filestream = File.Open(file, FileMode.Open);
+            using FileStream filestream = File.Open(file, FileMode.Open);
 
             FileInfo fileInfo = new FileInfo(file);
             var content = new MultipartFormDataContent();
@@ -46,13 +46,13 @@ namespace APITester
         /// </summary>
         public int ProcessFileAsync(string apiPath, string file, string format)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.BaseAddress = new Uri(_host);
             MediaTypeWithQualityHeaderValue contentType =
                 new MediaTypeWithQualityHeaderValue("application/" + format);
             client.DefaultRequestHeaders.Accept.Add(contentType);
 
-            FileStream filestream = File.Open(file, FileMode.Open);
+            using FileStream filestream = File.Open(file, FileMode.Open);
             FileInfo fileInfo = new FileInfo(file);
             var content = new MultipartFormDataContent();
 
@@ -118,12 +118,12 @@ namespace APITester
         /// </summary>
         public string ProcessFileAsync2(string apiPath, string file, string format)
         {
-            HttpClient client = new HttpClient() { BaseAddress = new Uri(_host) };
+            using HttpClient client = new HttpClient() { BaseAddress = new Uri(_host) };
             MediaTypeWithQualityHeaderValue contentType =
                 new MediaTypeWithQualityHeaderValue("application/" + format);
             client.DefaultRequestHeaders.Accept.Add(contentType);
 
-            FileStream filestream = File.Open(file, FileMode.Open);
+            using FileStream filestream = File.Open(file, FileMode.Open);
             FileInfo fileInfo = new FileInfo(file);
             var content = new MultipartFormDataContent();
 
@@ -158,7 +158,7 @@ namespace APITester
         {
             string localName = "";
 
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.BaseAddress = new Uri(_host);
             MediaTypeWithQualityHeaderValue contentType =
             new MediaTypeWithQualityHeaderValue("application/json");
