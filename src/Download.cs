@@ -4,7 +4,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.IO;
 using System.Net.Http.Headers;
-using System.Reflection;
 
 
 namespace APITester
@@ -48,7 +47,6 @@ namespace APITester
             if (result.Status == TaskStatus.RanToCompletion)
             {
                 using Stream stream = result.Result;
-                var basePath = Assembly.GetExecutingAssembly().CodeBase;
                 var executePath = Directory.GetCurrentDirectory();
                 if(!Directory.Exists(executePath + "/temp"))
                 {
