@@ -100,7 +100,7 @@ namespace APITester
                         string name = "temp/outputfile.txt";
                         Console.WriteLine("File found [OCR completed]: Return data is:\n");
                         File.WriteAllText(name, data);
-                        Console.WriteLine(System.IO.File.ReadAllText(name));
+                        Console.WriteLine(File.ReadAllText(name));
                         break;
                     }
                     else
@@ -137,11 +137,6 @@ namespace APITester
             if (format.ToLower() == "json")
             {
                 ProcessResponse pResponse = Newtonsoft.Json.JsonConvert.DeserializeObject<ProcessResponse>(result);
-                string txt = string.Format(" InputFile:{0},\n InputSize:{1},\n OutputFile:{2}\n",
-                    pResponse._inputFile,
-                    pResponse._inputFileLength,
-                    pResponse._outputFilePath);
-
                 returnPath = pResponse._outputFilePath;
                 Console.WriteLine("File submitted " + fileInfo.Name + " ...");
             }
