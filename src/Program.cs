@@ -100,7 +100,7 @@ namespace APITester
                             if (ext == ".png" || ext == ".jpeg" || ext == ".jpg")
                             {
                                 tl.AddItem("GetFile", false);
-                                String str2 = t.GetFile(listFiles[n].fileName);
+                                t.GetFile(listFiles[n].fileName);
                                 Console.WriteLine("Retrieved " + listFiles[n].fileName);
                                 tl.AddItem("GetFileEnd", false);
                             }
@@ -162,9 +162,6 @@ namespace APITester
                         // This line caps the computed value, so only files[0] is fetched, and none
                         // if the listing is empty.
                         max = Math.Min(max, 1);  // can easily change to allow other numbers, like "3";
-                        // The put and poll loops run num times over sent. A blank name is never
-                        // added to sent, so num is set to the names actually fetched.
-                        int num = max;
                         List<String> sent = new List<String>();
 
                         for (int i = 0; i < max; i++)
@@ -183,7 +180,9 @@ namespace APITester
                             }
                         }
                         tl.AddItem("FtpGetEnd", false);
-                        num = sent.Count;
+                        // The put and poll loops run num times over sent. A blank name is never
+                        // added to sent, so num is the count of names actually fetched.
+                        int num = sent.Count;
                         for (int n = 0; n < num; n++)
                         {
                             // The result is expected under completed/ with the image's base name
