@@ -69,7 +69,7 @@ namespace APITester
             ftpRequest.Method = WebRequestMethods.Ftp.DownloadFile;
             ftpRequest.Credentials = new NetworkCredential(name, pwd);
 
-            using Stream myStream = ((FtpWebResponse)ftpRequest.GetResponse()).GetResponseStream();
+            using Stream myStream = ftpRequest.GetResponse().GetResponseStream();
 
 
             using FileStream localStream = new FileStream(destPath, FileMode.Create);
@@ -172,7 +172,7 @@ namespace APITester
 
             try
             {
-                Stream ftpStream = ((FtpWebResponse)ftpRequest.GetResponse()).GetResponseStream();
+                Stream ftpStream = ftpRequest.GetResponse().GetResponseStream();
                 StreamReader reader = new StreamReader(ftpStream);
                 responseText = reader.ReadToEnd();
                 Console.WriteLine(">>FtpDelete Response: " + responseText);
