@@ -31,12 +31,10 @@ namespace APITester
         public bool LoadFile()
         {
             Console.WriteLine("Console says 'In loadFile'");
-            bool result = false;
             HttpClient client = new HttpClient();
             Uri baseUri = new Uri("http://localhost/apitest/apitest/FileUpload");
             client.BaseAddress = baseUri;
-            result = Upload();
-            return result;
+            return Upload();
 
         }
 

@@ -25,8 +25,7 @@ namespace APITester
                 new MediaTypeWithQualityHeaderValue("application/" + format);
             httpClient.DefaultRequestHeaders.Accept.Add(contentType);
 
-            string result = httpClient.GetAsync("DMService/api/ListFiles").Result.Content.ReadAsStringAsync().Result;
-            return result;
+            return httpClient.GetAsync("DMService/api/ListFiles").Result.Content.ReadAsStringAsync().Result;
         }
     }
 }

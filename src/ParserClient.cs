@@ -22,7 +22,6 @@ namespace APITester
         /// </summary>
         public string ParseForm(string apiPath, string format, string filePath)
         {
-            string result = "";
             using HttpClient client = new HttpClient() { BaseAddress = new Uri(_uri) };
             MediaTypeWithQualityHeaderValue contentType =
                 new MediaTypeWithQualityHeaderValue("application/" + format);
@@ -37,9 +36,7 @@ namespace APITester
             // Closed only after the post completes, since the content streams from this file.
             filestream.Close();
 
-            result = streamResult.Content.ReadAsStringAsync().Result;
-
-            return result;
+            return streamResult.Content.ReadAsStringAsync().Result;
         }
     }
 }

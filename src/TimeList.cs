@@ -16,7 +16,7 @@ namespace APITester
 
         public void AddItem(string name, bool verbose=false)
         {
-            if (verbose == true)
+            if (verbose)
             {
                 Console.WriteLine(name);
             }
