@@ -45,7 +45,7 @@ namespace APITester
         /// </summary>
         public bool Upload()
         {
-            bool _fileUploaded = false;
+            bool fileUploaded = false;
             try
             {
                 using HttpClient client = new HttpClient();
@@ -60,7 +60,7 @@ namespace APITester
                     FileInfo fileInfo = new FileInfo(file);
 
                     FileUploadResult uploadResult = null;
-                    _fileUploaded = false;
+                    fileUploaded = false;
                     var content = new MultipartFormDataContent();
                     // Quoted name and filename match the form-data header format the server side
                     // parses.
@@ -79,7 +79,7 @@ namespace APITester
                                 uploadResult = response.Content.ReadAsAsync<FileUploadResult>().Result;
                                 if (uploadResult != null)
                                 {
-                                    _fileUploaded = true;
+                                    fileUploaded = true;
                                 }
                                 foreach (KeyValuePair<string, IEnumerable<string>> header in response.Content.Headers)
                                 {
@@ -94,14 +94,14 @@ namespace APITester
                         filestream.Dispose();
                     }).Wait();
 
-                    if (_fileUploaded == true)
+                    if (fileUploaded)
                     {
                         AddMessage(uploadResult._fileName + " with length " + uploadResult._fileLength.ToString() +
                             " has been uploaded at " + uploadResult._localFilePath);
                     }
                     else
                     {
-                        AddMessage("Upload Failed: " + _fileUploaded.ToString());
+                        AddMessage("Upload Failed: " + fileUploaded.ToString());
                     }
                 }
 
@@ -110,9 +110,9 @@ namespace APITester
             catch (Exception e)
             {
                 AddMessage(e.Message);
-                _fileUploaded = false;
+                fileUploaded = false;
             }
-            return _fileUploaded;
+            return fileUploaded;
         }
 
         protected void AddMessage(string s)
