@@ -424,7 +424,7 @@ namespace APITester
             // to the pending list for a later status query. The action, device and value are read
             // back from the input controls, which still hold what was sent because RunAPI
             // completes before SendAction clears them.
-            if (poolAction.execution_status == 0 || poolAction.execution_status == 3)
+            if (poolAction.execution_status == APIExecutionStatuses.WaitingForExection || poolAction.execution_status == APIExecutionStatuses.ExecutionTimeOut)
             {
                 //waiting for execution, add to wait list
                 ComboBoxItem actionItem = (ComboBoxItem) actionTextBox.SelectedItem;
@@ -441,23 +441,23 @@ namespace APITester
 
             switch (poolAction.execution_status)
             {
-                case 0:
+                case APIExecutionStatuses.WaitingForExection:
                     MessageBox.Show("Action is waiting for execution", "Status", MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
 
-                case 1:
+                case APIExecutionStatuses.ExecutedSucessfully:
                     MessageBox.Show("Action has successfully executed", "Status", MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
 
-                case 2:
+                case APIExecutionStatuses.ExecutionFailed:
                     MessageBox.Show("Action has failed", "Status", MessageBoxButton.OK, MessageBoxImage.Error);
                     break;
 
-                case 3:
+                case APIExecutionStatuses.ExecutionTimeOut:
                     MessageBox.Show("Action has timed out waiting for execution.  Action is still waiting for exection", "Status", MessageBoxButton.OK, MessageBoxImage.Warning);
                     break;
 
-                case 4:
+                case APIExecutionStatuses.InvalidInstruction:
                     MessageBox.Show("Invalid Action", "Status", MessageBoxButton.OK, MessageBoxImage.Error);
                     break;
 
@@ -470,23 +470,23 @@ namespace APITester
         {
             switch (poolActionStatus.execution_status)
             {
-                case 0:
+                case APIExecutionStatuses.WaitingForExection:
                     MessageBox.Show("Action is waiting for execution", "Status", MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
 
-                case 1:
+                case APIExecutionStatuses.ExecutedSucessfully:
                     MessageBox.Show("Action has successfully executed", "Status", MessageBoxButton.OK, MessageBoxImage.Information);
                     break;
 
-                case 2:
+                case APIExecutionStatuses.ExecutionFailed:
                     MessageBox.Show("Action has failed", "Status", MessageBoxButton.OK, MessageBoxImage.Error);
                     break;
 
-                case 3:
+                case APIExecutionStatuses.ExecutionTimeOut:
                     MessageBox.Show("Action has timed out waiting for execution.  Action is still waiting for exection", "Status", MessageBoxButton.OK, MessageBoxImage.Warning);
                     break;
 
-                case 4:
+                case APIExecutionStatuses.InvalidInstruction:
                     MessageBox.Show("Invalid Action", "Status", MessageBoxButton.OK, MessageBoxImage.Error);
                     break;
 
@@ -497,7 +497,7 @@ namespace APITester
             // Statuses 0 and 3 keep the row pending, as in CheckPoolAction; any other removes it.
             // Only the first row with a matching action number is removed. The break also ends the
             // loop before the shifted collection is indexed again.
-            if (poolActionStatus.execution_status != 0 && poolActionStatus.execution_status != 3)
+            if (poolActionStatus.execution_status != APIExecutionStatuses.WaitingForExection && poolActionStatus.execution_status != APIExecutionStatuses.ExecutionTimeOut)
             {
                 //remove from wait list
                 for (int i = 0; i < pendingDataGrid.Items.Count; i++)

@@ -316,8 +316,8 @@ namespace APITester
     public static class APIExecutionStatuses
     {
         /// <summary>
-        /// Only 0 means the action is still pending. Values 1 to 4 are final, so polling can stop
-        /// once any of them is seen.
+        /// 0 and 3 mean the action is still pending, since a timed-out action goes on waiting.
+        /// Values 1, 2 and 4 are final, so polling can stop once any of them is seen.
         /// </summary>
         public const long WaitingForExection = 0;
         public const long ExecutedSucessfully = 1;
