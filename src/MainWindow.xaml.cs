@@ -103,7 +103,7 @@ namespace APITester
             long deviceNum = 0;
             // Text that is empty or not a whole number leaves the device number at 0 rather than
             // blocking the send.
-            if (long.TryParse(deviceTextBox.Text, out deviceNum)) { }
+            long.TryParse(deviceTextBox.Text, out deviceNum);
             actionData.device_number = deviceNum;
             actionData.value = valueTextBox.Text;
 
@@ -186,7 +186,7 @@ namespace APITester
                     string jsonResponse = responseMessage.Content.ReadAsStringAsync().Result;
 
                     // Only content headers are logged here, not the response's general headers.
-                    logTextBox.AppendText("RESPONSE HEADERS: " + Environment.NewLine + responseMessage.Content.Headers.ToString() + Environment.NewLine + Environment.NewLine); ;
+                    logTextBox.AppendText("RESPONSE HEADERS: " + Environment.NewLine + responseMessage.Content.Headers.ToString() + Environment.NewLine + Environment.NewLine);
                     logTextBox.AppendText("RESPONSE BODY: " + Environment.NewLine + FormatOutput(jsonResponse) + Environment.NewLine + Environment.NewLine);
 
                     //Test for errors
@@ -429,7 +429,7 @@ namespace APITester
                 //waiting for execution, add to wait list
                 ComboBoxItem actionItem = (ComboBoxItem) actionTextBox.SelectedItem;
                 long device = 0;
-                if (long.TryParse(deviceTextBox.Text, out device)) { }
+                long.TryParse(deviceTextBox.Text, out device);
                 pendingDataGrid.Items.Add(new ActionDataItem()
                 {
                     ActionNumber = poolAction.action_number,
